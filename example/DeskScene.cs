@@ -1,0 +1,7 @@
+namespace Example
+{
+    public static class DeskScene
+    {
+        public static void Build(bool plainCamera) { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Example
+{
+    public static class NightScene
+    {
+        public static void Build() { }
+    }
+}
