@@ -51,29 +51,6 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    public sealed class CharacterController : Collider
-    {
-        public float height = 2f;
-        public float radius = 0.5f;
-        public Vector3 center;
-    }
-
-    public sealed class Rigidbody : Component
-    {
-        public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
-        public bool useGravity = true;
-        public bool isKinematic;
-        public RigidbodyInterpolation interpolation;
-        public CollisionDetectionMode collisionDetectionMode;
-        public RigidbodyConstraints constraints;
-        public Vector3 velocity;
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public void AddForce(Vector3 force, ForceMode mode) { }
-        public void WakeUp() { }
-    }
-
     public static partial class Physics
     {
         public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
@@ -82,8 +59,5 @@ namespace UnityEngine
             hitInfo = default;
             return false;
         }
-
-        /// <summary>One fixed step: bodies move and triggers report; filled by the night issue.</summary>
-        internal static void Simulate(float step) { }
     }
 }
