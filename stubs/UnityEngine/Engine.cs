@@ -159,8 +159,8 @@ namespace UnityEngine
                 foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
                 foreach (var c in go.components.ToList()) DestroyComponent(c);
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
-                go.destroyed = true;
                 objects.Remove(go);
+                go.destroyed = true;
             }
             else if (obj is Component c && !(c is Transform)) DestroyComponent(c);
             else if (!(obj is Component)) obj.destroyed = true;
@@ -171,8 +171,8 @@ namespace UnityEngine
             if (c.destroyed) return;
             Disable(c);
             if (c.awoken) Send(c, "OnDestroy");
-            c.destroyed = true;
             if (c is Behaviour b) behaviours.Remove(b);
+            c.destroyed = true;
         }
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
