@@ -37,7 +37,7 @@ namespace UnityEngine.VFX
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
         public bool playing { get; private set; } = true;
         public bool HasFloat(string name) => visualEffectAsset != null && visualEffectAsset.floats.ContainsKey(name);
-        public void SetFloat(string name, float value) { if (HasFloat(name)) values[name] = value; }
+        public void SetFloat(string name, float value) => values[name] = value;
         public float GetFloat(string name) => values.TryGetValue(name, out var v) ? v : visualEffectAsset != null && visualEffectAsset.floats.TryGetValue(name, out v) ? v : 0f;
         public void Play() => playing = true;
         public void Stop() => playing = false;

@@ -86,7 +86,7 @@ namespace UnityEngine.Rendering
             {
                 var from = field.GetValue(source);
                 var to = field.GetValue(copy);
-                if (from == null || to == null) continue;
+                if (from == null || to == null || field.FieldType.IsValueType) continue;
                 foreach (var inner in from.GetType().GetFields()) inner.SetValue(to, inner.GetValue(from));
             }
             return copy;
