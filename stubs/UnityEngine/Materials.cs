@@ -2,13 +2,27 @@
 // them. Written from those callers; not the engine's own code.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
     public sealed class Shader : Object
     {
-        /// <summary>Filled by the desk issue: finds shipped .shader files by the name in them.</summary>
-        public static Shader Find(string name) => null;
+        /// <summary>The render pipeline's own shaders, which come with the engine, not the build.</summary>
+        static readonly string[] PipelineShaders = { "Universal Render Pipeline/Lit" };
+
+        /// <summary>A pipeline shader, or a .shader file in the build's Shaders folder by the name it
+        /// declares (its `Shader "Name"` line).</summary>
+        public static Shader Find(string name)
+        {
+            if (Array.IndexOf(PipelineShaders, name) >= 0) return new Shader { name = name };
+            var folder = Path.Combine(AppContext.BaseDirectory, "Shaders");
+            if (!Directory.Exists(folder)) return null;
+            foreach (var file in Directory.GetFiles(folder, "*.shader"))
+                if (Regex.Match(File.ReadAllText(file), "Shader\\s+\"([^\"]+)\"").Groups[1].Value == name) return new Shader { name = name };
+            return null;
+        }
     }
 
     public class Material : Object
@@ -55,6 +69,20 @@ namespace UnityEngine
     {
         public virtual int width { get; protected set; }
         public virtual int height { get; protected set; }
+        Color[] pixels;
+
+        /// <summary>Rows from the bottom up, made on first use.</summary>
+        internal Color[] Pixels => pixels ?? (pixels = new Color[width * height]);
+
+        /// <summary>Bilinear between texel centres, clamped at the edges.</summary>
+        internal Color Sample(float u, float v)
+        {
+            float x = Mathf.Clamp(u * width - 0.5f, 0f, width - 1), y = Mathf.Clamp(v * height - 0.5f, 0f, height - 1);
+            int x0 = (int)x, y0 = (int)y, x1 = Mathf.Min(x0 + 1, width - 1), y1 = Mathf.Min(y0 + 1, height - 1);
+            var p = Pixels;
+            return Color.Lerp(Color.Lerp(p[y0 * width + x0], p[y0 * width + x1], x - x0),
+                Color.Lerp(p[y1 * width + x0], p[y1 * width + x1], x - x0), y - y0);
+        }
     }
 
     public class Texture2D : Texture
@@ -65,8 +93,17 @@ namespace UnityEngine
         }
         public bool isReadable { get; private set; } = true;
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) isReadable = false; }
-        public void ReadPixels(Rect source, int destX, int destY) { }
-        public Color GetPixelBilinear(float u, float v) => Color.clear;
+        public void SetPixels(Color[] colors) => Array.Copy(colors, Pixels, Pixels.Length);
+        public Color GetPixelBilinear(float u, float v) => Sample(u, v);
+
+        /// <summary>Copies a block of RenderTexture.active into this texture.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+            var from = RenderTexture.active;
+            for (var y = 0; y < (int)source.height; y++)
+                for (var x = 0; x < (int)source.width; x++)
+                    Pixels[(destY + y) * width + destX + x] = from.Pixels[((int)source.y + y) * from.width + (int)source.x + x];
+        }
     }
 
     public sealed class Texture2DArray : Texture { }
@@ -85,7 +122,13 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void Blit(Texture source, RenderTexture dest) { }
+        /// <summary>Resamples the source over the whole target.</summary>
+        public static void Blit(Texture source, RenderTexture dest)
+        {
+            for (var y = 0; y < dest.height; y++)
+                for (var x = 0; x < dest.width; x++)
+                    dest.Pixels[y * dest.width + x] = source.Sample((x + 0.5f) / dest.width, (y + 0.5f) / dest.height);
+        }
     }
 
     public sealed class GraphicsBuffer : Object { }

@@ -32,8 +32,24 @@ namespace UnityEngine.Video
         public bool isPrepared { get; private set; }
         public bool isPlaying { get; private set; }
         public long frame { get; private set; } = -1;
-        public void Prepare() { }
-        public void Play() { }
+        int preparedAfterFrame = -1;
+        double playTime;
+
+        /// <summary>The clip is ready on a later frame.</summary>
+        public void Prepare() => preparedAfterFrame = Time.frameCount;
+        public void Play() { isPlaying = clip != null; playTime = 0; }
         public void Stop() { isPlaying = false; frame = -1; }
+
+        /// <summary>Frames count up at the clip's rate; the loop point comes once its length has played.</summary>
+        void Update()
+        {
+            if (preparedAfterFrame >= 0 && Time.frameCount > preparedAfterFrame) { isPrepared = true; preparedAfterFrame = -1; }
+            if (!isPlaying) return;
+            frame = (long)(playTime * clip.frameRate);
+            playTime += Time.deltaTime;
+            if (playTime < clip.length) return;
+            if (isLooping) playTime = 0; else isPlaying = false;
+            loopPointReached?.Invoke(this);
+        }
     }
 }
