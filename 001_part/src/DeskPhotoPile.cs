@@ -22,22 +22,14 @@ public sealed class DeskPhotoPile : MonoBehaviour
     private Quaternion[] restingRotations;
     private Vector3[] spreadPositions;
     private bool open;
+    private bool spread;
 
     public bool IsOpen => open;
 
     /// <summary>
     /// Photos can be picked only once every one of them has reached its spread pose.
     /// </summary>
-    public bool IsReadyForPhotoSelection
-    {
-        get
-        {
-            if (!open) return false;
-            for (var i = 0; i < photos.Length; i++)
-                if (photos[i] != null && Vector3.Distance(photos[i].transform.position, spreadPositions[i]) > arriveDistance) return false;
-            return true;
-        }
-    }
+    public bool IsReadyForPhotoSelection => open && spread;
 
     private void Awake()
     {
@@ -53,9 +45,19 @@ public sealed class DeskPhotoPile : MonoBehaviour
         SetPhotoCollidersEnabled(false);
     }
 
+    private void Update()
+    {
+        // Readiness holds once reached, so a hovered photo lifting off its spot stays selectable.
+        if (!open || spread) return;
+        spread = true;
+        for (var i = 0; i < photos.Length; i++)
+            if (photos[i] != null && Vector3.Distance(photos[i].transform.position, spreadPositions[i]) > arriveDistance) spread = false;
+    }
+
     public void Open()
     {
         open = true;
+        spread = false;
         var middle = (photos.Length - 1) * 0.5f;
         for (var i = 0; i < photos.Length; i++)
         {
@@ -70,6 +72,7 @@ public sealed class DeskPhotoPile : MonoBehaviour
     public void Close()
     {
         open = false;
+        spread = false;
         foreach (var photo in photos)
             if (photo != null) photo.ClearExternalBasePose();
         SetPhotoCollidersEnabled(false);
