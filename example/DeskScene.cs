@@ -47,7 +47,7 @@ namespace Example
             Interactable(book, "Light rijiben");
             var pageNode = Node("Pages", null, new Vector3(-0.6f, 0.92f, 0.2f));
             pageNode.transform.rotation = Quaternion.Euler(20f, 0f, 0f);
-            var text = Texture(4, 4, x => 1f);
+            var text = Placeholder(4, 4, x => 1f);
             var planes = new Renderer[5];
             for (var i = 0; i < planes.Length; i++)
             {
@@ -58,7 +58,7 @@ namespace Example
                 var material = Blank(page.name);
                 // The artwork is opaque on its left half and clear on its right, and not readable, as
                 // an imported texture is.
-                material.SetTexture("_BaseMap", last ? Texture(64, 32, x => x < 32 ? 1f : 0f) : text);
+                material.SetTexture("_BaseMap", last ? Placeholder(64, 32, x => x < 32 ? 1f : 0f) : text);
                 planes[i] = page.AddComponent<MeshRenderer>();
                 planes[i].sharedMaterial = material;
             }
@@ -108,7 +108,7 @@ namespace Example
         }
 
         /// <summary>A white placeholder texture with the given alpha per column.</summary>
-        static Texture2D Texture(int width, int height, Func<int, float> alpha)
+        static Texture2D Placeholder(int width, int height, Func<int, float> alpha)
         {
             var texture = new Texture2D(width, height, TextureFormat.RGBA32, false, false) { name = "Placeholder" };
             texture.SetPixels(Enumerable.Range(0, width * height).Select(i => new Color(1f, 1f, 1f, alpha(i % width))).ToArray());

@@ -220,6 +220,7 @@ namespace Tests
             var pen = Find<DeskInteractable>("Pen").transform;
             var rest = pen.rotation;
             Click("Pen");
+            Assert.True(Find<Transform>("钢笔旋转提示").gameObject.activeSelf);
             EngineHost.SetMousePosition(DeskScene.ScreenPoint("Pen") + new Vector2(200f, 50f));
             EngineHost.Run(1f);
             Assert.Equal(0f, Quaternion.Angle(rest, pen.rotation), 1);
