@@ -230,13 +230,6 @@ namespace Tests
         public void BookPagesRevealAndAClickOnTheArtworkLeadsToTheNight()
         {
             ExampleScenes.Start("Scene_Desk");
-            // Scene_Night with a global volume, so the vignette has a profile to fade in.
-            EngineHost.RegisterScene("Scene_Night", () =>
-            {
-                NightScene.Build();
-                if (UnityEngine.Object.FindObjectOfType<Volume>(true) == null)
-                    new GameObject("Global Volume").AddComponent<Volume>().sharedProfile = new VolumeProfile();
-            });
             Click("Book");
             EngineHost.Run(1f);
             var pages = Enumerable.Range(1, 5).Select(i => Find<Renderer>("Page " + i).sharedMaterial).ToArray();
