@@ -212,8 +212,6 @@ namespace UnityEngine
 
         public Transform parent { get => parentNode; set => SetParent(value, true); }
         public Transform root => parentNode == null ? this : parentNode.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -269,7 +267,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
         /// <summary>Moves along the transform's own axes.</summary>
         public void Translate(Vector3 translation) => position += rotation * translation;

@@ -36,7 +36,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         /// <summary>This collider alone; a ray that starts inside it does not hit it.</summary>
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)

@@ -48,7 +48,6 @@ namespace UnityEngine
         public LightType type = LightType.Point;
         public float intensity = 1f;
         public Color color = Color.white;
-        public float range = 10f;
     }
 
     public static class RenderSettings
@@ -57,8 +56,7 @@ namespace UnityEngine
         public static Color ambientLight;
         public static Color fogColor;
         public static float fogDensity;
-        public static bool fog;
-        internal static void Reset() { skybox = null; ambientLight = Color.black; fogColor = Color.black; fogDensity = 0f; fog = false; }
+        internal static void Reset() { skybox = null; ambientLight = Color.black; fogColor = Color.black; fogDensity = 0f; }
     }
 
     public static class DynamicGI
@@ -112,7 +110,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public sealed class Mesh : Object
