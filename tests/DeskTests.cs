@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
@@ -16,8 +17,6 @@ namespace Tests
     {
         /// <summary>Bottom left of the screen: no item there.</summary>
         static readonly Vector2 Beside = new Vector2(100f, 100f);
-
-        static T Find<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>(true).First(c => c.name == name);
 
         static void Click(Vector2 at)
         {
@@ -34,16 +33,6 @@ namespace Tests
         {
             for (var i = 0; i < seconds * 60f && !done(); i++) EngineHost.Step();
             Assert.True(done());
-        }
-
-        static string Log(Action run)
-        {
-            var console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            try { run(); }
-            finally { Console.SetOut(console); }
-            return log.ToString();
         }
 
         /// <summary>Opens the book and waits until its last page is shown; returns the pages' materials.</summary>

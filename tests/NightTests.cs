@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -8,13 +7,12 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.VFX;
 using Xunit;
+using static Tests.TestKit;
 
 namespace Tests
 {
     public sealed class NightTests
     {
-        static T Find<T>(string name = null) where T : Component =>
-            UnityEngine.Object.FindObjectsOfType<T>(true).First(c => name == null || c.name == name);
         static VisualEffect Vfx(string name) => Find<VisualEffect>(name);
         static float Fade(string name) => Vfx(name).GetFloat("Fade");
         static Light Lamp(string name) => Find<Light>(name);
@@ -129,12 +127,8 @@ namespace Tests
         public void RouterWarnsWhenNoComponentMatchesItsKey()
         {
             ExampleScenes.Start("Scene_Night");
-            var output = new StringWriter();
-            var was = System.Console.Out;
-            System.Console.SetOut(output);
-            try { Assert.Empty(NightShortcutRouter.Trigger(NightShortcutAction.Key3)); }
-            finally { System.Console.SetOut(was); }
-            Assert.Contains("warning: 剧情触发区：没有找到按键 Alpha3 对应的活动效果组件。", output.ToString());
+            var log = Log(() => Assert.Empty(NightShortcutRouter.Trigger(NightShortcutAction.Key3)));
+            Assert.Contains("warning: 剧情触发区：没有找到按键 Alpha3 对应的活动效果组件。", log);
         }
 
         [Fact]
