@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.VFX;
@@ -111,6 +112,8 @@ namespace Example
                 case Camera c: return $"enabled={c.enabled} fov={F(c.fieldOfView)}";
                 case Rigidbody b: return $"kinematic={b.isKinematic} velocity={b.velocity}";
                 case AudioSource a: return $"clip={a.clip?.name} playing={a.isPlaying} volume={F(a.volume)}";
+                case Volume v: return $"enabled={v.enabled}" + Pairs(v.profile?.components.Where(c => c.active).SelectMany(c => c.GetType().GetFields()
+                    .Where(f => f.GetValue(c) is VolumeParameter<float>).Select(f => (c.GetType().Name + "." + f.Name, ((VolumeParameter<float>)f.GetValue(c)).value))));
                 default: return null;
             }
         }

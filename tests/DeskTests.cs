@@ -151,12 +151,15 @@ namespace Tests
             ExampleScenes.Start("Scene_Desk");
             var pile = Find<DeskPhotoPile>("Photos");
             var panel = Find<Transform>("照片对白").gameObject;
+            EngineHost.SetMousePosition(DeskScene.ScreenPoint("Photos"));
+            EngineHost.Run(0.5f);
             Click("Photos");
             EngineHost.Run(1.5f);
             Assert.Equal(pile.spreadSpacing.x, pile.photos[2].transform.position.x - pile.photos[1].transform.position.x, 3);
 
             var photo = pile.photos[2].transform;
             var spread = photo.position.y;
+            Assert.Equal(pile.transform.position.y + pile.spreadLift.y, spread, 3);
             EngineHost.SetMousePosition(DeskScene.ScreenPoint("Photo 3"));
             EngineHost.Run(1f);
             Assert.Equal(spread + pile.photos[2].hoverLift, photo.position.y, 4);

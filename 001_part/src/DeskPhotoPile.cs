@@ -21,6 +21,8 @@ public sealed class DeskPhotoPile : MonoBehaviour
     private Vector3[] restingPositions;
     private Quaternion[] restingRotations;
     private Vector3[] spreadPositions;
+    private Vector3 pileRestingPosition;
+    private Quaternion pileRestingRotation;
     private bool open;
     private bool spread;
 
@@ -36,6 +38,9 @@ public sealed class DeskPhotoPile : MonoBehaviour
         restingPositions = new Vector3[photos.Length];
         restingRotations = new Quaternion[photos.Length];
         spreadPositions = new Vector3[photos.Length];
+        // The spread starts from the pile's resting pose, so a hover lift at the click does not raise it.
+        pileRestingPosition = transform.position;
+        pileRestingRotation = transform.rotation;
         for (var i = 0; i < photos.Length; i++)
         {
             if (photos[i] == null) continue;
@@ -62,8 +67,9 @@ public sealed class DeskPhotoPile : MonoBehaviour
         for (var i = 0; i < photos.Length; i++)
         {
             if (photos[i] == null) continue;
-            spreadPositions[i] = transform.TransformPoint(spreadLift + spreadSpacing * (i - middle));
-            var rotation = Quaternion.AngleAxis(spreadYaw * (i - middle), transform.up) * restingRotations[i];
+            var offset = Vector3.Scale(transform.lossyScale, spreadLift + spreadSpacing * (i - middle));
+            spreadPositions[i] = pileRestingPosition + pileRestingRotation * offset;
+            var rotation = Quaternion.AngleAxis(spreadYaw * (i - middle), pileRestingRotation * Vector3.up) * restingRotations[i];
             photos[i].SetExternalBasePose(spreadPositions[i], rotation);
         }
         SetPhotoCollidersEnabled(true);
