@@ -236,6 +236,11 @@ namespace Tests
             Assert.False(lights[2].enabled);
             EngineHost.Run(2.5f);
             Assert.All(lights, l => Assert.InRange(l.intensity, 0.8f, 1.5f));
+            Press(KeyCode.L);
+            EngineHost.Run(0.1f);
+            Press(KeyCode.L);
+            EngineHost.Run(3f);
+            Assert.All(lights, l => Assert.True(l.enabled && l.intensity >= 0.8f));
         }
 
         [Fact]

@@ -99,9 +99,9 @@ public class LanternGroupController : MonoBehaviour
         // 如果有正在进行的动画，先停掉，防止操作冲突
         if (transitionCoroutine != null)
         {
-            // This stops only the sequence coroutine. Per-group FadeGroup coroutines it already
-            // started keep running and can fight new ones for fadeMultiplier.
-            StopCoroutine(transitionCoroutine);
+            // Stops the per-group FadeGroup coroutines too, so an older fade can't overwrite
+            // fadeMultiplier after the new one; each new fade starts from the current value.
+            StopAllCoroutines();
         }
 
         if (isLightOn)
