@@ -10,7 +10,7 @@ public sealed class DeskBookSequence : MonoBehaviour
     /// Optional; Awake falls back to a DeskInteractable on the same object.
     /// </summary>
     public DeskInteractable book;
-    public UnityEngine.Camera viewCamera;
+    public Camera viewCamera;
     /// <summary>
     /// The last entry is the clickable page: its texture is made readable for the opacity test, and
     /// its reveal finishing sets ready.
@@ -57,7 +57,7 @@ public sealed class DeskBookSequence : MonoBehaviour
     void Awake()
     {
         if (book == null) book = GetComponent<DeskInteractable>();
-        if (viewCamera == null) viewCamera = UnityEngine.Camera.main;
+        if (viewCamera == null) viewCamera = Camera.main;
         if (dissolveShader == null) dissolveShader = Shader.Find("Desk/BookDissolve");
         if (planes == null) planes = new Renderer[0];
         animatedMaterials = new Material[planes.Length];

@@ -3,20 +3,20 @@ using UnityEngine;
 /// <summary>
 /// 写实方式的小范围视差：从桌子坐标系的静止相机姿态出发，只增减左右/上下转角。
 /// </summary>
-[RequireComponent(typeof(UnityEngine.Camera))]
+[RequireComponent(typeof(Camera))]
 public sealed class DeskCameraParallax : MonoBehaviour
 {
     [Header("鼠标到画面边缘时的最大转角"), Range(0f, 10f)] public float maxYaw = 3f;
     [Range(0f, 10f)] public float maxPitch = 2f;
     [Min(0.01f)] public float followSpeed = 5f;
 
-    UnityEngine.Camera viewCamera;
+    Camera viewCamera;
     Quaternion restingLocalRotation;
     bool inspecting;
 
     void Awake()
     {
-        viewCamera = GetComponent<UnityEngine.Camera>();
+        viewCamera = GetComponent<Camera>();
         // Parallax is always applied relative to this pose, so the offsets never build up over
         // frames.
         restingLocalRotation = transform.localRotation;

@@ -17,7 +17,7 @@ public sealed class DeskCinemachineParallax : CinemachineExtension
     /// <summary>
     /// 用于采样鼠标位置与近裁剪面的相机；为空时退回主相机。
     /// </summary>
-    public UnityEngine.Camera outputCamera;
+    public Camera outputCamera;
 
     /// <summary>
     /// x holds pitch and y holds yaw in degrees, already smoothed; they are applied as orientation
@@ -69,7 +69,7 @@ public sealed class DeskCinemachineParallax : CinemachineExtension
         if (!focusRequested && IsAtRest) focus = null;
 
         Vector2 target = Vector2.zero;
-        UnityEngine.Camera sampler = outputCamera != null ? outputCamera : UnityEngine.Camera.main;
+        Camera sampler = outputCamera != null ? outputCamera : Camera.main;
         // Mouse look is off for the whole focus-and-return trip; currentAngles then ease back to
         // zero.
         if (mouseLookEnabled && !focusRequested && IsAtRest && DeskPointer.Available && sampler != null)
@@ -108,7 +108,7 @@ public sealed class DeskCinemachineParallax : CinemachineExtension
             if (focusDistance > 0.001f)
             {
                 Vector3 forward = toFocus / focusDistance;
-                UnityEngine.Camera targetCamera = outputCamera != null ? outputCamera : UnityEngine.Camera.main;
+                Camera targetCamera = outputCamera != null ? outputCamera : Camera.main;
                 float nearClip = targetCamera != null ? targetCamera.nearClipPlane : 0.3f;
                 // Stops at inspectDistance but never closer than 72% of the current gap or near
                 // clip plus 0.2. For example, at 1 m with inspectDistance 0.3 and near 0.3, the

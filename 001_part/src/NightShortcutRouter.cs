@@ -75,7 +75,7 @@ public static class NightShortcutRouter
         invoked.Clear();
     }
 
-    private static bool CanUse(MonoBehaviour item, UnityEngine.SceneManagement.Scene scene)
+    private static bool CanUse(MonoBehaviour item, Scene scene)
     {
         // The scene check keeps objects in additively loaded scenes from reacting to night
         // shortcuts.
