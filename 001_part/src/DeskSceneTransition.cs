@@ -136,9 +136,9 @@ public sealed class DeskSceneTransition:MonoBehaviour{
         // vignette eases until 2 s.
         float totalReveal=Mathf.Max(revealSeconds,blackFadeSeconds);
         for(float t=0f;t<totalReveal;t+=Time.unscaledDeltaTime){
-            float d=Mathf.Clamp01(t/revealSeconds),f=Mathf.Clamp01(t/blackFadeSeconds);
-            blackImage.color=new Color(0f,0f,0f,1f-f);
-            if(vignette!=null)vignette.intensity.value=Mathf.Lerp(1f,originalIntensity,d);
+            float reveal=Mathf.Clamp01(t/revealSeconds),blackFade=Mathf.Clamp01(t/blackFadeSeconds);
+            blackImage.color=new Color(0f,0f,0f,1f-blackFade);
+            if(vignette!=null)vignette.intensity.value=Mathf.Lerp(1f,originalIntensity,reveal);
             yield return null;
         }
         // Profile values are put back because the profile belongs to the new scene; a vignette
